@@ -1,0 +1,38 @@
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+using GalraTia.Models;
+
+namespace GalraTia.Services
+{
+    public class LLMIntentService
+    {
+        private readonly HttpClient _httpClient = new();
+
+        /// <summary>
+        /// Throws on a non-success status, a body without "response", or model text that is not
+        /// pure JSON.
+        /// </summary>
+        public async Task<UserIntentModel> GetIntentAsync(string userInput)
+        {
+            // The request names no model and does not set stream, so the server's own defaults
+            // decide both.
+            var fakePrompt = new
+            {
+                prompt = $"Extract intent, expert name, and year (if available) from: {userInput}. Format JSON as: {{ \"Intent\": ..., \"ExpertName\": ..., \"Year\": ... }}."
+            };
+
+            var content = new StringContent(JsonSerializer.Serialize(fakePrompt), Encoding.UTF8, "application/json");
+            var response = await _httpClient.PostAsync("http://localhost:11434/api/generate", content);
+            response.EnsureSuccessStatusCode();
+
+            var resultString = await response.Content.ReadAsStringAsync();
+            var jsonDoc = JsonDocument.Parse(resultString);
+            var jsonText = jsonDoc.RootElement.GetProperty("response").GetString();
+
+            var structuredResponse = JsonSerializer.Deserialize<UserIntentModel>(jsonText);
+            return structuredResponse;
+        }
+    }
+}
