@@ -1,5 +1,5 @@
 using System.Text.Json;
-using GalraTia.Views.Chatbot;
+using GalraTia.Views;
 
 namespace GalraTia.Helpers
 {

@@ -1,0 +1,93 @@
+using System.Collections.ObjectModel;
+using System.Text;
+using GalraTia.Helpers;
+using GalraTia.Models;
+using GalraTia.Services;
+
+namespace GalraTia.Views;
+
+public partial class Chatbot : ContentPage
+{
+    private const string LocalOllamaUrl = "http://localhost:11434";
+    private readonly ObservableCollection<ChatHistoryItem> _messages = new();
+    private readonly SKKernelService _kernelService = new();
+
+    public Chatbot()
+    {
+        InitializeComponent();
+        BindableLayout.SetItemsSource(MessagesList, _messages);
+
+        // MainPage's chatbot logo sends this before it navigates back here.
+        MessagingCenter.Subscribe<object>(this, "ResetChat", _ =>
+        {
+            ChatHistoryStorage.ClearHistory();
+            _messages.Clear();
+            Greet();
+        });
+
+        LoadHistory();
+        LoadModels();
+    }
+
+    private async void LoadHistory()
+    {
+        foreach (var item in await ChatHistoryStorage.LoadHistoryAsync())
+            _messages.Add(item);
+
+        if (_messages.Count == 0)
+            Greet();
+    }
+
+    private void Greet() =>
+        _messages.Add(new ChatHistoryItem { Role = "assistant", Content = GreetingHelper.GetRandomGreeting() });
+
+    private async void LoadModels()
+    {
+        var installed = new List<ModelInfo>();
+        try
+        {
+            installed = await new OllamaApiService(LocalOllamaUrl).GetInstalledModelsAsync();
+        }
+        catch (Exception ex)
+        {
+            Console.WriteLine("❌ Error loading models: " + ex.Message);
+        }
+
+        _kernelService.Reconfigure(installed.Select(m => m.name), LocalOllamaUrl);
+    }
+
+    private async void OnSendClicked(object sender, EventArgs e)
+    {
+        var text = MessageEntry.Text?.Trim();
+        if (string.IsNullOrWhiteSpace(text))
+            return;
+
+        var transcript = _messages.Select(m => (m.Role, m.Content)).ToList();
+        _messages.Add(new ChatHistoryItem { Role = "user", Content = text });
+        MessageEntry.Text = string.Empty;
+
+        _messages.Add(new ChatHistoryItem { Role = "assistant", Content = string.Empty });
+        var replyIndex = _messages.Count - 1;
+        try
+        {
+            var reply = new StringBuilder();
+            await foreach (var token in _kernelService.StreamChatAsync(transcript, text))
+                ShowReply(replyIndex, reply.Append(token).ToString());
+        }
+        catch (Exception ex)
+        {
+            ShowReply(replyIndex, "❌ " + ex.Message);
+        }
+
+        await ChatHistoryStorage.SaveHistoryAsync(_messages.ToList());
+    }
+
+    // Replacing the item makes the bound list show the reply as it grows.
+    private void ShowReply(int index, string content) =>
+        _messages[index] = new ChatHistoryItem { Role = "assistant", Content = content };
+
+    private async void OnEnkeyLogoClicked(object sender, EventArgs e)
+    {
+        await Shell.Current.GoToAsync("//MainPage");
+    }
+}

@@ -1,0 +1,55 @@
+// Stand-in server for Ollama (local and remote): replies are built from the request and the
+// data in data.json; nothing is canned.
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace GalraTia.Server;
+
+public static class StandInServer
+{
+    public static WebApplication Build(string url)
+    {
+        var builder = WebApplication.CreateSlimBuilder();
+        builder.WebHost.UseUrls(url);
+        builder.Logging.ClearProviders();
+        var app = builder.Build();
+        var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")))!;
+        var models = data["models"]!.AsArray();
+
+        app.MapGet("/api/tags", () => Results.Json(new
+        {
+            models = models.Where(m => (bool)m!["installed"]!).Select(m => new
+            {
+                name = (string)m!["name"],
+                size = (long)m["size"]!,
+                parameter_size = (string)m["parameter_size"],
+                modified_at = "2024-07-01T00:00:00Z",
+                digest = Convert.ToHexStringLower(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes((string)m["name"]!)))
+            })
+        }));
+
+        // Streams a reply built from the last user message and the model's name, a word a chunk,
+        // at most num_predict words.
+        app.MapPost("/api/chat", async (HttpContext http) =>
+        {
+            var request = (await JsonNode.ParseAsync(http.Request.Body))!;
+            var model = (string)request["model"];
+            var question = request["messages"]!.AsArray().Last(m => (string)m!["role"] == "user")!["content"]!.ToString();
+            var limit = (int?)request["options"]?["num_predict"] ?? int.MaxValue;
+            var words = $"{model} says: you wrote \"{question}\"".Split(' ').Take(limit).ToList();
+
+            http.Response.ContentType = "application/x-ndjson";
+            for (var i = 0; i < words.Count; i++)
+                await WriteLine(http, new { model, created_at = DateTime.UtcNow, message = new { role = "assistant", content = (i > 0 ? " " : "") + words[i] }, done = false });
+            await WriteLine(http, new { model, created_at = DateTime.UtcNow, message = new { role = "assistant", content = "" }, done = true, done_reason = "stop" });
+        });
+
+        return app;
+    }
+
+    private static async Task WriteLine(HttpContext http, object value)
+    {
+        await http.Response.WriteAsync(JsonSerializer.Serialize(value) + "\n");
+        await http.Response.Body.FlushAsync();
+    }
+}
