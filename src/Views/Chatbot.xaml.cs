@@ -11,6 +11,7 @@ public partial class Chatbot : ContentPage
     private const string LocalOllamaUrl = "http://localhost:11434";
     private readonly ObservableCollection<ChatHistoryItem> _messages = new();
     private readonly SKKernelService _kernelService = new();
+    private List<ModelInfo> _installedModels = new();
 
     public Chatbot()
     {
@@ -41,6 +42,10 @@ public partial class Chatbot : ContentPage
     private void Greet() =>
         _messages.Add(new ChatHistoryItem { Role = "assistant", Content = GreetingHelper.GetRandomGreeting() });
 
+    /// <summary>
+    /// Registers the installed models in the kernel and lists them first in the picker, then the
+    /// models ModelDetailsPopup knows that can be downloaded.
+    /// </summary>
     private async void LoadModels()
     {
         var installed = new List<ModelInfo>();
@@ -53,7 +58,29 @@ public partial class Chatbot : ContentPage
             Console.WriteLine("❌ Error loading models: " + ex.Message);
         }
 
+        _installedModels = installed;
         _kernelService.Reconfigure(installed.Select(m => m.name), LocalOllamaUrl);
+
+        var names = installed.Select(m => m.name).ToList();
+        ModelPicker.ItemsSource = names
+            .Concat(ModelDetailsPopup._modelMetadata.Keys.Where(k => !names.Contains(k, StringComparer.OrdinalIgnoreCase)))
+            .ToList();
+        // Reconfigure makes the first installed model the active one.
+        ModelPicker.SelectedIndex = names.Count > 0 ? 0 : -1;
+    }
+
+    private async void OnModelSelected(object sender, EventArgs e)
+    {
+        if (ModelPicker.SelectedItem is not string name)
+            return;
+
+        if (_installedModels.Any(m => m.name == name))
+        {
+            _kernelService.SetActiveModel(name.ToLower());
+            return;
+        }
+
+        await Navigation.PushModalAsync(new ModelDetailsPopup(name, null, LoadModels));
     }
 
     private async void OnSendClicked(object sender, EventArgs e)

@@ -26,7 +26,7 @@ public partial class ModelDetailsPopup : ContentPage
     /// Keys are lowercase because lookups lower the model name first; "gemma2" has no tag so it
     /// serves as the fallback for any "gemma2:&lt;tag&gt;" without its own entry.
     /// </summary>
-    private static readonly Dictionary<string, (string Size, string Params, string Updated)> _modelMetadata = new()
+    internal static readonly Dictionary<string, (string Size, string Params, string Updated)> _modelMetadata = new()
 {
     { "mistral:7b", ("4.4GB", "7B", "2024") },
     { "phi3:mini", ("2.2\u202FGB", "3.8B", "July 2024") },
@@ -55,6 +55,7 @@ public partial class ModelDetailsPopup : ContentPage
             {
                 ModelSizeLabel.Text = $"Size: {info.Size}";
                 ModelParamsLabel.Text = $"Parameters: {info.Params}";
+                ModelUpdatedLabel.Text = $"Updated: {info.Updated}";
             }
             else
             {
@@ -75,6 +76,7 @@ public partial class ModelDetailsPopup : ContentPage
     {
         ModelSizeLabel.Text = "Size: Unknown";
         ModelParamsLabel.Text = "Parameters: Unknown";
+        ModelUpdatedLabel.Text = "Updated: Unknown";
     }
 
     private async void OnDownloadClicked(object sender, EventArgs e)

@@ -44,6 +44,26 @@ public static class StandInServer
             await WriteLine(http, new { model, created_at = DateTime.UtcNow, message = new { role = "assistant", content = "" }, done = true, done_reason = "stop" });
         });
 
+        // Pulls a model of the catalog: progress lines whose "completed" is a fraction, then
+        // success, and the model is installed from then on.
+        app.MapPost("/api/pull", async (HttpContext http) =>
+        {
+            var name = (string)(await JsonNode.ParseAsync(http.Request.Body))!["name"];
+            var model = models.FirstOrDefault(m => (string)m!["name"] == name);
+            http.Response.ContentType = "application/x-ndjson";
+            if (model == null)
+            {
+                await WriteLine(http, new { error = $"pull model manifest: file does not exist: {name}" });
+                return;
+            }
+            await WriteLine(http, new { status = "pulling manifest" });
+            var total = (long)model["size"]!;
+            for (var part = 1; part <= 4; part++)
+                await WriteLine(http, new { status = "downloading", total, completed = part / 4.0 });
+            model["installed"] = true;
+            await WriteLine(http, new { status = "success" });
+        });
+
         return app;
     }
 
