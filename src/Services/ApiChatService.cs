@@ -9,7 +9,7 @@ namespace GalraTia.Services
     public class ApiChatService
     {
         private readonly HttpClient _httpClient;
-        private const string ApiUrl = "https://expert-api.example/api/GalraTia/Ask";
+        private static string ApiUrl => (Environment.GetEnvironmentVariable("GALRATIA_API_URL") ?? "https://expert-api.example") + "/api/GalraTia/Ask";
 
         public ApiChatService()
         {

@@ -7,11 +7,12 @@ namespace GalraTia.Services
     public class ExpertApiService
     {
         private readonly HttpClient _http = new HttpClient();
+        private static string ApiUrl => Environment.GetEnvironmentVariable("GALRATIA_API_URL") ?? "https://expert-api.example";
 
         public async Task<List<Publication>> GetPublicationsByExpertAsync(string name, string year)
         {
             // Only the name is escaped; the year goes into the query string exactly as given.
-            var url = $"https://expert-api.example/api/GalraTia/GetPublications?fullName={Uri.EscapeDataString(name)}&year={year}";
+            var url = $"{ApiUrl}/api/GalraTia/GetPublications?fullName={Uri.EscapeDataString(name)}&year={year}";
             // GetStringAsync throws HttpRequestException on a non-success status, so these methods
             // do not return partial results for failed requests.
             var response = await _http.GetStringAsync(url);
@@ -22,14 +23,14 @@ namespace GalraTia.Services
 
         public async Task<List<Conference>> GetConferenceByExpertAsync(string name, string year)
         {
-            var url = $"https://expert-api.example/api/GalraTia/GetConferences?fullName={Uri.EscapeDataString(name)}&year={year}";
+            var url = $"{ApiUrl}/api/GalraTia/GetConferences?fullName={Uri.EscapeDataString(name)}&year={year}";
             var response = await _http.GetStringAsync(url);
             return JsonSerializer.Deserialize<List<Conference>>(response);
         }
 
         public async Task<ExpertDetails> GetExpertProfileAsync(string name)
         {
-            var url = $"https://expert-api.example/api/GalraTia/GetProfile?fullName={Uri.EscapeDataString(name)}";
+            var url = $"{ApiUrl}/api/GalraTia/GetProfile?fullName={Uri.EscapeDataString(name)}";
             var response = await _http.GetStringAsync(url);
 
             // A parse failure logs the raw response and returns null, so callers must handle a

@@ -10,7 +10,7 @@ using System.Net.Http.Json;
 namespace GalraTia.Services
 {
     /// <summary>
-    /// Client for one Ollama model at a fixed remote host, used for intent extraction, SQL drafting
+    /// Client for one Ollama model at the remote host GALRATIA_OLLAMA_URL names, used for intent extraction, SQL drafting
     /// and free-text replies.
     /// </summary>
     public class OllamaService
@@ -24,6 +24,7 @@ namespace GalraTia.Services
             Timeout = TimeSpan.FromMinutes(30)
         };
         private readonly string _model;
+        private static string OllamaUrl => Environment.GetEnvironmentVariable("GALRATIA_OLLAMA_URL") ?? "http://203.0.113.10:11434";
 
         public OllamaService(string model = "llama3.2:latest")
         {
@@ -120,7 +121,7 @@ User: ""{userInput}""";
 
             try
             {
-                var response = await _httpClient.PostAsync("http://203.0.113.10:11434/api/generate", content);
+                var response = await _httpClient.PostAsync($"{OllamaUrl}/api/generate", content);
                 
 
                 var resultString = await response.Content.ReadAsStringAsync();
@@ -177,7 +178,7 @@ Write an optimized, **read-only SQL query** to answer the question. Return ONLY 
 
             // Unlike the other methods there is no try/catch, so network and JSON errors reach the
             // caller.
-            var response = await _httpClient.PostAsync("http://203.0.113.10:11434/api/generate", content);
+            var response = await _httpClient.PostAsync($"{OllamaUrl}/api/generate", content);
             var result = await response.Content.ReadFromJsonAsync<OllamaResponse>();
             return result?.response ?? "";
         }
@@ -196,7 +197,7 @@ Write an optimized, **read-only SQL query** to answer the question. Return ONLY 
 
             try
             {
-                var response = await _httpClient.PostAsync("http://203.0.113.10:11434/api/generate", content);
+                var response = await _httpClient.PostAsync($"{OllamaUrl}/api/generate", content);
                 
 
                 var resultString = await response.Content.ReadAsStringAsync();

@@ -12,6 +12,9 @@ public partial class Chatbot : ContentPage
     private readonly ObservableCollection<ChatHistoryItem> _messages = new();
     private readonly SKKernelService _kernelService = new();
     private List<ModelInfo> _installedModels = new();
+    private readonly OllamaService _ollamaService = new();
+    private readonly ExpertApiService _expertApiService = new();
+    private readonly ApiChatService _apiChatService = new();
 
     public Chatbot()
     {
@@ -97,9 +100,16 @@ public partial class Chatbot : ContentPage
         var replyIndex = _messages.Count - 1;
         try
         {
-            var reply = new StringBuilder();
-            await foreach (var token in _kernelService.StreamChatAsync(transcript, text))
-                ShowReply(replyIndex, reply.Append(token).ToString());
+            if (ModeToggle.IsLocalSelected)
+            {
+                var reply = new StringBuilder();
+                await foreach (var token in _kernelService.StreamChatAsync(transcript, text))
+                    ShowReply(replyIndex, reply.Append(token).ToString());
+            }
+            else
+            {
+                ShowReply(replyIndex, await AskCloudAsync(text));
+            }
         }
         catch (Exception ex)
         {
@@ -107,6 +117,35 @@ public partial class Chatbot : ContentPage
         }
 
         await ChatHistoryStorage.SaveHistoryAsync(_messages.ToList());
+    }
+
+    /// <summary>
+    /// Expert questions go to the expert API by their extracted intent; any other question to its
+    /// Ask endpoint.
+    /// </summary>
+    private async Task<string> AskCloudAsync(string text)
+    {
+        var intent = await _ollamaService.ExtractIntentAsync(text);
+        switch (intent?.intent)
+        {
+            case "getPublications":
+                var publications = await _expertApiService.GetPublicationsByExpertAsync(intent.expertName, intent.year) ?? new();
+                return publications.Count == 0
+                    ? $"No publications found for {intent.expertName}."
+                    : string.Join("\n", publications.Select(p => $"• {p.Title} ({p.Journal}, {p.PubDate})"));
+            case "getConference":
+                var conferences = await _expertApiService.GetConferenceByExpertAsync(intent.expertName, intent.year) ?? new();
+                return conferences.Count == 0
+                    ? $"No conferences found for {intent.expertName}."
+                    : string.Join("\n", conferences.Select(c => $"• {c.CongressName}: {c.SessionTitle} ({c.Topic}, {c.Date})"));
+            case "getExpertProfile":
+                var profile = await _expertApiService.GetExpertProfileAsync(intent.expertName);
+                return profile == null
+                    ? $"No profile found for {intent.expertName}."
+                    : $"{profile.FullName}\n{profile.Speciality}, {profile.Affiliations}\n{profile.State}, {profile.Country}\n{profile.Email}\n{profile.Bio}";
+            default:
+                return await _apiChatService.AskAsync(text);
+        }
     }
 
     // Replacing the item makes the bound list show the reply as it grows.

@@ -1,7 +1,8 @@
-// Stand-in server for Ollama (local and remote): replies are built from the request and the
+// Stand-in server for Ollama (local and remote) and the expert API: replies are built from the request and the
 // data in data.json; nothing is canned.
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 
 namespace GalraTia.Server;
 
@@ -64,7 +65,61 @@ public static class StandInServer
             await WriteLine(http, new { status = "success" });
         });
 
+        app.MapPost("/api/generate", async (HttpContext http) =>
+        {
+            var request = (await JsonNode.ParseAsync(http.Request.Body))!;
+            var prompt = (string)request["prompt"] ?? "";
+            return Results.Json(new { model = (string)request["model"], response = Generate(prompt), done = true });
+        });
+
+        // The expert API: lists filtered by the expert's name and, when given, the year.
+        var experts = data["experts"]!.AsArray();
+        JsonNode Expert(string fullName) => experts.FirstOrDefault(e => string.Equals((string)e!["FullName"], fullName?.Trim(), StringComparison.OrdinalIgnoreCase));
+        IResult ByYear(string fullName, string year, string list, string dateField) => Results.Json(
+            (Expert(fullName)?[list]?.AsArray() ?? new JsonArray())
+                .Where(item => string.IsNullOrEmpty(year) || ((string)item![dateField])!.StartsWith(year))
+                .Select(item => item!.DeepClone()).ToList());
+
+        app.MapGet("/api/GalraTia/GetPublications", (string fullName, string year) => ByYear(fullName, year, "Publications", "PubDate"));
+        app.MapGet("/api/GalraTia/GetConferences", (string fullName, string year) => ByYear(fullName, year, "Conferences", "Date"));
+        app.MapGet("/api/GalraTia/GetProfile", (string fullName) =>
+        {
+            if (Expert(fullName)?.DeepClone() is not JsonObject profile)
+                return Results.NotFound();
+            profile.Remove("Publications");
+            profile.Remove("Conferences");
+            return Results.Json(profile);
+        });
+        app.MapPost("/api/GalraTia/Ask", async (HttpContext http) =>
+        {
+            var question = (string)(await JsonNode.ParseAsync(http.Request.Body))?["question"];
+            if (string.IsNullOrWhiteSpace(question))
+                return Results.BadRequest();
+            var expert = experts.FirstOrDefault(e => question.Contains((string)e!["FullName"]!, StringComparison.OrdinalIgnoreCase));
+            return Results.Json(new { response = (string)expert?["Bio"] ?? $"No expert is known for \"{question}\"." });
+        });
+
         return app;
+    }
+
+    // An intent prompt gets its intent, expert name and year as JSON; anything else is echoed.
+    private static string Generate(string prompt)
+    {
+        const string intentMarker = "Now extract for:";
+        var at = prompt.LastIndexOf(intentMarker, StringComparison.Ordinal);
+        if (at >= 0)
+        {
+            var text = Regex.Match(prompt[(at + intentMarker.Length)..], "\"(.*)\"", RegexOptions.Singleline).Groups[1].Value;
+            var lower = text.ToLowerInvariant();
+            var intent = lower.Contains("publication") ? "getPublications"
+                : Regex.IsMatch(lower, "conference|congress|talk") ? "getConference"
+                : lower.Contains("profile") ? "getExpertProfile"
+                : "";
+            var year = Regex.Match(text, "\\b\\d{4}\\b").Value;
+            var name = Regex.Match(text, "\\b(?:by|of|for)\\s+(.+?)(?:\\s+in\\s+\\d{4})?[?.!]*$", RegexOptions.IgnoreCase).Groups[1].Value.Trim();
+            return JsonSerializer.Serialize(new { intent, expertName = name, year });
+        }
+        return prompt;
     }
 
     private static async Task WriteLine(HttpContext http, object value)
