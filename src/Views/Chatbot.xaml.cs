@@ -100,7 +100,11 @@ public partial class Chatbot : ContentPage
         var replyIndex = _messages.Count - 1;
         try
         {
-            if (ModeToggle.IsLocalSelected)
+            if (await RunCommandAsync(text) is string commandReply)
+            {
+                ShowReply(replyIndex, commandReply);
+            }
+            else if (ModeToggle.IsLocalSelected)
             {
                 var reply = new StringBuilder();
                 await foreach (var token in _kernelService.StreamChatAsync(transcript, text))
@@ -117,6 +121,23 @@ public partial class Chatbot : ContentPage
         }
 
         await ChatHistoryStorage.SaveHistoryAsync(_messages.ToList());
+    }
+
+    /// <summary>
+    /// The plugin commands, in either mode; null when the text is not one.
+    /// </summary>
+    private async Task<string> RunCommandAsync(string text)
+    {
+        var parts = text.Split(' ', 2);
+        var argument = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+        return parts[0] switch
+        {
+            "/wiki" => await _kernelService.CallWikipediaAsync(argument),
+            "/pdf" => await _kernelService.ReadPdfAsync(argument),
+            "/db" => await _kernelService.DB_NaturalLanguageAsync(argument),
+            "/sql" => await _kernelService.DB_ExecuteSqlAsync(argument),
+            _ => null
+        };
     }
 
     /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in server (not the real services): answers the Ollama API the app calls, computed
+// Stand-in server (not the real services): answers what the app calls, computed
 // from the request and data.json. Start: dotnet run --project stubs/Server
 using GalraTia.Server;
 

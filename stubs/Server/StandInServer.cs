@@ -1,5 +1,5 @@
-// Stand-in server for Ollama (local and remote) and the expert API: replies are built from the request and the
-// data in data.json; nothing is canned.
+// Stand-in server for Ollama (local and remote), the expert API and Wikipedia: replies are
+// built from the request and the data in data.json; nothing is canned.
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -99,6 +99,22 @@ public static class StandInServer
             return Results.Json(new { response = (string)expert?["Bio"] ?? $"No expert is known for \"{question}\"." });
         });
 
+        // Wikipedia's search and extracts, over the articles of the data.
+        var articles = data["articles"]!.AsArray();
+        app.MapGet("/w/api.php", (string list, string srsearch, string prop, string titles) =>
+        {
+            if (list == "search")
+                return Results.Json(new { query = new { search = articles
+                    .Where(a => ((string)a!["title"] + " " + (string)a["extract"]).Contains(srsearch ?? "", StringComparison.OrdinalIgnoreCase))
+                    .Select(a => new { title = (string)a!["title"] }) } });
+            var article = articles.FirstOrDefault(a => string.Equals((string)a!["title"], titles, StringComparison.OrdinalIgnoreCase));
+            var pages = new JsonObject();
+            pages[article == null ? "-1" : (articles.IndexOf(article) + 1).ToString()] = article == null
+                ? new JsonObject { ["title"] = titles, ["missing"] = "" }
+                : new JsonObject { ["title"] = (string)article["title"], ["extract"] = (string)article["extract"] };
+            return Results.Json(new JsonObject { ["query"] = new JsonObject { ["pages"] = pages } });
+        });
+
         return app;
     }
 
@@ -118,6 +134,30 @@ public static class StandInServer
             var year = Regex.Match(text, "\\b\\d{4}\\b").Value;
             var name = Regex.Match(text, "\\b(?:by|of|for)\\s+(.+?)(?:\\s+in\\s+\\d{4})?[?.!]*$", RegexOptions.IgnoreCase).Groups[1].Value.Trim();
             return JsonSerializer.Serialize(new { intent, expertName = name, year });
+        }
+        // A SQL prompt: a SELECT over the table of those it names that the question speaks of,
+        // filtered by the expert's name and the year the question gives.
+        const string questionMarker = "User Question:";
+        at = prompt.LastIndexOf(questionMarker, StringComparison.Ordinal);
+        if (at >= 0)
+        {
+            var question = Regex.Match(prompt[(at + questionMarker.Length)..], "\"(.*)\"", RegexOptions.Singleline).Groups[1].Value;
+            var tables = Regex.Matches(prompt, @"^- (\w+)\(([^)]*)\)", RegexOptions.Multiline)
+                .Select(m => (Name: m.Groups[1].Value, Columns: m.Groups[2].Value.Split(", "))).ToList();
+            var table = tables.FirstOrDefault(t => Regex.Matches(t.Name, "[A-Z][a-z]+")
+                .Any(w => question.Contains(w.Value.TrimEnd('s'), StringComparison.OrdinalIgnoreCase)));
+            if (table.Name == null)
+                table = tables[0];
+            var conditions = new List<string>();
+            var expert = Regex.Match(question, @"\b[A-Z][a-z]+ [A-Z][a-z]+\b").Value;
+            var nameColumn = table.Columns.FirstOrDefault(c => c is "ExpertName" or "FullName");
+            if (expert != "" && nameColumn != null)
+                conditions.Add($"{nameColumn} = '{expert.Replace("'", "''")}'");
+            var year = Regex.Match(question, @"\b\d{4}\b").Value;
+            if (year != "" && table.Columns.Contains("Year"))
+                conditions.Add($"Year = {year}");
+            var where = conditions.Count > 0 ? " WHERE " + string.Join(" AND ", conditions) : "";
+            return $"```sql\nSELECT * FROM {table.Name}{where};\n```";
         }
         return prompt;
     }

@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Text;
 using Microsoft.SemanticKernel;
+using UglyToad.PdfPig;
 
 namespace GalraTia.Services.Plugins
 {
@@ -22,7 +23,10 @@ namespace GalraTia.Services.Plugins
 
             var result = new StringBuilder();
 
-            // An existing file currently yields an empty string.
+            using var document = PdfDocument.Open(filePath);
+            foreach (var page in document.GetPages())
+                result.AppendLine(page.Text);
+
             return result.ToString();
         }
     }

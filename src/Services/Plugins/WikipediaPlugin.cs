@@ -15,6 +15,7 @@ namespace GalraTia.Services.Plugins
         /// request.
         /// </summary>
         private static readonly HttpClient _http = new HttpClient();
+        private static string WikipediaUrl => Environment.GetEnvironmentVariable("GALRATIA_WIKIPEDIA_URL") ?? "https://en.wikipedia.org";
 
         /// <summary>
         /// Returns the first maxChars characters, trimmed, plus an ellipsis; with 800 and a
@@ -27,7 +28,7 @@ namespace GalraTia.Services.Plugins
             {
                 // 1) Search titles
                 string searchUrl =
-                    $"https://en.wikipedia.org/w/api.php?action=query&list=search&srsearch={Uri.EscapeDataString(query)}&format=json";
+                    $"{WikipediaUrl}/w/api.php?action=query&list=search&srsearch={Uri.EscapeDataString(query)}&format=json";
 
                 var searchText = await _http.GetStringAsync(searchUrl, ct);
                 using var searchDoc = JsonDocument.Parse(searchText);
@@ -46,7 +47,7 @@ namespace GalraTia.Services.Plugins
 
                 // 2) Get plain-text extract for the top title
                 string extractUrl =
-                    $"https://en.wikipedia.org/w/api.php?action=query&format=json&prop=extracts&explaintext=true&redirects=1&titles={Uri.EscapeDataString(topTitle!)}";
+                    $"{WikipediaUrl}/w/api.php?action=query&format=json&prop=extracts&explaintext=true&redirects=1&titles={Uri.EscapeDataString(topTitle!)}";
 
                 var extractText = await _http.GetStringAsync(extractUrl, ct);
                 using var extractDoc = JsonDocument.Parse(extractText);
@@ -76,7 +77,7 @@ namespace GalraTia.Services.Plugins
                         : extract;
 
                     // Return with a link ref
-                    var link = $"https://en.wikipedia.org/wiki/{Uri.EscapeDataString(title!.Replace(' ', '_'))}";
+                    var link = $"{WikipediaUrl}/wiki/{Uri.EscapeDataString(title!.Replace(' ', '_'))}";
 
                     return $"{summary}\n\n🔗 Read more: {link}";
                 }
