@@ -22,7 +22,7 @@ public class CloudTests
         (bool Local, Color LocalCapsule, Color CloudCapsule) State() => host.Invoke(() =>
         {
             var toggle = host.CurrentPage.FindByName<ToggleSelector>("ModeToggle");
-            return (toggle.IsLocalSelected, toggle.FindByName<Frame>("LocalCapsule").BackgroundColor, toggle.FindByName<Frame>("CloudCapsule").BackgroundColor);
+            return (toggle.IsLocalSelected, toggle.FindByName<VisualElement>("LocalCapsule").BackgroundColor, toggle.FindByName<VisualElement>("CloudCapsule").BackgroundColor);
         });
 
         host.Run("tap Cloud");

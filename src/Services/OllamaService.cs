@@ -10,8 +10,8 @@ using System.Net.Http.Json;
 namespace GalraTia.Services
 {
     /// <summary>
-    /// Client for one Ollama model at the remote host GALRATIA_OLLAMA_URL names, used for intent extraction, SQL drafting
-    /// and free-text replies.
+    /// Client for one Ollama model at the remote host GALRATIA_OLLAMA_URL names, used for intent
+    /// extraction, SQL drafting and free-text replies.
     /// </summary>
     public class OllamaService
     {

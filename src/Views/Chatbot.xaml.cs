@@ -11,10 +11,10 @@ public partial class Chatbot : ContentPage
     private const string LocalOllamaUrl = "http://localhost:11434";
     private readonly ObservableCollection<ChatHistoryItem> _messages = new();
     private readonly SKKernelService _kernelService = new();
-    private List<ModelInfo> _installedModels = new();
     private readonly OllamaService _ollamaService = new();
     private readonly ExpertApiService _expertApiService = new();
     private readonly ApiChatService _apiChatService = new();
+    private List<ModelInfo> _installedModels = new();
 
     public Chatbot()
     {
