@@ -52,8 +52,7 @@ public sealed class HeadlessHost
     private void Open()
     {
         var mauiApp = MauiProgram.CreateMauiApp();
-        var subscriptionType = typeof(Window).Assembly.GetType("Microsoft.Maui.Controls.Platform.AlertManager+IAlertManagerSubscription")
-            ?? typeof(Window).Assembly.GetType("Microsoft.Maui.Controls.Platform.IAlertManagerSubscription", true);
+        var subscriptionType = typeof(Window).Assembly.GetType("Microsoft.Maui.Controls.Platform.IAlertManagerSubscription", true)!;
         var subscription = DispatchProxy.Create(subscriptionType, typeof(AlertProxy));
         ((AlertProxy)subscription).Host = this;
         var context = new MauiContext(new HostServices(mauiApp.Services, subscriptionType, subscription));
