@@ -62,9 +62,9 @@ public partial class Chatbot : ContentPage
         }
 
         _installedModels = installed;
-        _kernelService.Reconfigure(installed.Select(m => m.name), LocalOllamaUrl);
-
         var names = installed.Select(m => m.name).ToList();
+        _kernelService.Reconfigure(names, LocalOllamaUrl);
+
         ModelPicker.ItemsSource = names
             .Concat(ModelDetailsPopup._modelMetadata.Keys.Where(k => !names.Contains(k, StringComparer.OrdinalIgnoreCase)))
             .ToList();
@@ -150,15 +150,11 @@ public partial class Chatbot : ContentPage
         switch (intent?.intent)
         {
             case "getPublications":
-                var publications = await _expertApiService.GetPublicationsByExpertAsync(intent.expertName, intent.year) ?? new();
-                return publications.Count == 0
-                    ? $"No publications found for {intent.expertName}."
-                    : string.Join("\n", publications.Select(p => $"• {p.Title} ({p.Journal}, {p.PubDate})"));
+                return ListOrNone(await _expertApiService.GetPublicationsByExpertAsync(intent.expertName, intent.year),
+                    $"No publications found for {intent.expertName}.", p => $"{p.Title} ({p.Journal}, {p.PubDate})");
             case "getConference":
-                var conferences = await _expertApiService.GetConferenceByExpertAsync(intent.expertName, intent.year) ?? new();
-                return conferences.Count == 0
-                    ? $"No conferences found for {intent.expertName}."
-                    : string.Join("\n", conferences.Select(c => $"• {c.CongressName}: {c.SessionTitle} ({c.Topic}, {c.Date})"));
+                return ListOrNone(await _expertApiService.GetConferenceByExpertAsync(intent.expertName, intent.year),
+                    $"No conferences found for {intent.expertName}.", c => $"{c.CongressName}: {c.SessionTitle} ({c.Topic}, {c.Date})");
             case "getExpertProfile":
                 var profile = await _expertApiService.GetExpertProfileAsync(intent.expertName);
                 return profile == null
@@ -168,6 +164,10 @@ public partial class Chatbot : ContentPage
                 return await _apiChatService.AskAsync(text);
         }
     }
+
+    // A bullet line per item, or the none text for an empty or missing list.
+    private static string ListOrNone<T>(List<T> items, string none, Func<T, string> line) =>
+        items == null || items.Count == 0 ? none : string.Join("\n", items.Select(item => "• " + line(item)));
 
     // Replacing the item makes the bound list show the reply as it grows.
     private void ShowReply(int index, string content) =>
