@@ -38,8 +38,7 @@ public class ChatbotTests
     public void HistoryIsShownAgainAtTheNextStart()
     {
         var host = TestApp.Start();
-        host.Run("type MessageEntry remember me");
-        host.Run("click SendButton");
+        TestApp.Send(host, "remember me");
         var before = TestApp.Messages(host);
 
         var again = TestApp.Start(fresh: false);
@@ -63,8 +62,7 @@ public class ChatbotTests
     public void ChatbotLogoOnMainPageClearsTheHistoryAndGreetsAfresh()
     {
         var host = TestApp.Start();
-        host.Run("type MessageEntry forget me");
-        host.Run("click SendButton");
+        TestApp.Send(host, "forget me");
 
         Assert.StartsWith("== MainPage ==", host.Run("tap enkeylogo.png"));
         Assert.StartsWith("== Chatbot ==", host.Run("tap chatbotlogo.png"));

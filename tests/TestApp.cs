@@ -34,7 +34,7 @@ public static class TestApp
 
     /// <summary>Chooses the model of that name in the Chatbot's picker.</summary>
     public static string PickModel(HeadlessHost host, string name) =>
-        host.Run("pick ModelPicker " + host.Invoke(() => ((Page)host.CurrentPage).FindByName<Picker>("ModelPicker").Items.IndexOf(name)));
+        host.Run("pick ModelPicker " + host.Invoke(() => host.CurrentPage.FindByName<Picker>("ModelPicker").Items.IndexOf(name)));
 
     /// <summary>Sends a message from the Chatbot and returns the reply.</summary>
     public static string Send(HeadlessHost host, string message)
@@ -46,5 +46,5 @@ public static class TestApp
 
     /// <summary>The texts of the chat's messages, in order.</summary>
     public static List<string> Messages(HeadlessHost host) => host.Invoke(() =>
-        ((Page)host.CurrentPage).FindByName<VerticalStackLayout>("MessagesList").Children.OfType<Label>().Select(l => l.Text).ToList());
+        host.CurrentPage.FindByName<VerticalStackLayout>("MessagesList").Children.OfType<Label>().Select(l => l.Text).ToList());
 }
