@@ -1,4 +1,5 @@
 using GalraTia.Helpers;
+using GalraTia.Pages;
 using GalraTia.Views;
 using Xunit;
 
@@ -69,6 +70,34 @@ public class ChatbotTests
 
         Assert.Contains(Assert.Single(TestApp.Messages(host)), Greetings);
         Assert.False(File.Exists(TestApp.HistoryFile));
+    }
+
+    [Fact]
+    public void LoginPassesOnlyTheAccountTheSettingsName()
+    {
+        var host = TestApp.Start();
+        string LogIn(string email, string password)
+        {
+            host.Run("type emailEntry " + email);
+            host.Run("type passwordEntry " + password);
+            host.Invoke(() => ((Layout)((ContentPage)host.CurrentPage).Content).Children.OfType<Button>().Single().SendClicked());
+            return host.Screen();
+        }
+        host.Invoke(() => Application.Current!.Windows[0].Page = new LoginPage());
+
+        Assert.Contains("Label: Invalid login credentials.", LogIn("admin", "123"));
+
+        Environment.SetEnvironmentVariable("GALRATIA_LOGIN_EMAIL", "lead@clinic.example");
+        Environment.SetEnvironmentVariable("GALRATIA_LOGIN_PASSWORD", "ward 7 key");
+        try
+        {
+            Assert.StartsWith("== MainPage ==", LogIn("lead@clinic.example", "ward 7 key"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GALRATIA_LOGIN_EMAIL", null);
+            Environment.SetEnvironmentVariable("GALRATIA_LOGIN_PASSWORD", null);
+        }
     }
 
     [Theory]

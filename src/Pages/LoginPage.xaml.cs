@@ -26,15 +26,18 @@ namespace GalraTia.Pages
         }
 
         /// <summary>
-        /// Only an exact match on the trimmed email and the untrimmed password passes; a null email
-        /// never matches, so the error label shows.
+        /// Only an exact match on the trimmed email and the untrimmed password of the account the
+        /// settings GALRATIA_LOGIN_EMAIL and GALRATIA_LOGIN_PASSWORD name passes; with either
+        /// setting unset, or a null email, nothing matches, so the error label shows.
         /// </summary>
         private void OnLoginClicked(object sender, EventArgs e)
         {
             string email = emailEntry.Text?.Trim();
             string password = passwordEntry.Text;
+            string accountEmail = Environment.GetEnvironmentVariable("GALRATIA_LOGIN_EMAIL");
+            string accountPassword = Environment.GetEnvironmentVariable("GALRATIA_LOGIN_PASSWORD");
 
-            if (email == "admin" && password == "123")
+            if (!string.IsNullOrEmpty(accountEmail) && !string.IsNullOrEmpty(accountPassword) && email == accountEmail && password == accountPassword)
             {
                 // Replacing MainPage swaps the whole root, so the login page is not left on a back
                 // stack.

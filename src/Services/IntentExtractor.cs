@@ -25,7 +25,7 @@ public class IntentExtractor
         var prompt = JsonSerializer.Serialize(new
         {
             model = "phi",  // use a lightweight model for intent
-            prompt = $"Extract intent, expert names, and year from: \"{userMessage}\"\r\n\r\nRespond in JSON like:\r\n\r\n\r\nIntent types: GetPublications, GetProfile, GetClinicalTrials.",
+            prompt = $"Extract intent, expert names, and year from: \"{userMessage}\"\r\n\r\nRespond in JSON like:\r\n\r\n{{ \"intent\": \"\", \"expertName\": \"\", \"year\": \"\" }}\r\n\r\nIntent types: GetPublications, GetProfile, GetClinicalTrials.",
             stream = false
         });
 

@@ -16,11 +16,12 @@ namespace GalraTia.Services
         /// </summary>
         public async Task<UserIntentModel> GetIntentAsync(string userInput)
         {
-            // The request names no model and does not set stream, so the server's own defaults
-            // decide both.
+            // The keys asked for are UserIntentModel's, as deserialization is case-sensitive.
             var fakePrompt = new
             {
-                prompt = $"Extract intent, expert name, and year (if available) from: {userInput}. Format JSON as: {{ \"Intent\": ..., \"ExpertName\": ..., \"Year\": ... }}."
+                model = "llama3:latest",
+                prompt = $"Extract intent, expert name, and year (if available) from: {userInput}. Format JSON as: {{ \"intent\": ..., \"expertName\": ..., \"year\": ... }}.",
+                stream = false
             };
 
             var content = new StringContent(JsonSerializer.Serialize(fakePrompt), Encoding.UTF8, "application/json");

@@ -84,7 +84,7 @@ User: ""show conferences by Dr. Paolo Bianchi""
 {{
   ""intent"": ""getConference"",
   ""expertName"": ""Dr. Paolo Bianchi"",
-  ""year"": ""2023""
+  ""year"": """"
 }}
 
 User: ""list Conferences for Luca Moretti""

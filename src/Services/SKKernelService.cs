@@ -54,9 +54,9 @@ namespace GalraTia.Services
 
                 _kernel = builder.Build();
 
-                // Unlike the registration loop this list keeps blank ids, so a blank entry can be
-                // selected but has no service behind it.
-                RegisteredModels = modelIds.Distinct().Select(m => m.ToLower()).ToList();
+                // Like the registration loop this list drops blank ids, so only ids with a service
+                // behind them can be selected.
+                RegisteredModels = modelIds.Distinct().Where(m => !string.IsNullOrWhiteSpace(m)).Select(m => m.ToLower()).ToList();
                 // The first model becomes active; with no models the id stays empty and a later
                 // stream will fail to resolve a service.
                 _activeServiceId = RegisteredModels.FirstOrDefault() ?? string.Empty;
@@ -86,8 +86,15 @@ namespace GalraTia.Services
             string userMessage,
             [EnumeratorCancellation] CancellationToken ct = default)
         {
+            // The kernel and the active id are read together under the lock, so a concurrent
+            // Reconfigure cannot pair the new kernel with the old id.
+            Kernel? kernel;
+            string activeServiceId;
+            lock (_sync)
+                (kernel, activeServiceId) = (_kernel, _activeServiceId);
+
             // Before the first Reconfigure the stream ends with no items instead of throwing.
-            if (_kernel is null) yield break;
+            if (kernel is null) yield break;
 
             var chat = new ChatHistory();
             chat.AddSystemMessage("You are a helpful AI assistant.");
@@ -100,7 +107,7 @@ namespace GalraTia.Services
             chat.AddUserMessage(userMessage);
 
             // Throws when no chat service is registered under the active id.
-            var llm = _kernel.GetRequiredService<IChatCompletionService>(_activeServiceId);
+            var llm = kernel.GetRequiredService<IChatCompletionService>(activeServiceId);
             var api = new OllamaPromptExecutionSettings
             {
                 Temperature = 0.7f,
