@@ -37,7 +37,8 @@ namespace GalraTia.Services
 
                 // Distinct is case-sensitive, so "A" and "a" both pass and register two services
                 // under the same lowercase id.
-                foreach (var model in modelIds.Distinct().Where(m => !string.IsNullOrWhiteSpace(m)))
+                var models = modelIds.Distinct().Where(m => !string.IsNullOrWhiteSpace(m)).ToList();
+                foreach (var model in models)
                 {
                     builder.AddOllamaChatCompletion(
                         modelId: model,
@@ -54,9 +55,9 @@ namespace GalraTia.Services
 
                 _kernel = builder.Build();
 
-                // Like the registration loop this list drops blank ids, so only ids with a service
-                // behind them can be selected.
-                RegisteredModels = modelIds.Distinct().Where(m => !string.IsNullOrWhiteSpace(m)).Select(m => m.ToLower()).ToList();
+                // The same non-blank ids as registered above, so only ids with a service behind
+                // them can be selected.
+                RegisteredModels = models.Select(m => m.ToLower()).ToList();
                 // The first model becomes active; with no models the id stays empty and a later
                 // stream will fail to resolve a service.
                 _activeServiceId = RegisteredModels.FirstOrDefault() ?? string.Empty;
