@@ -56,52 +56,48 @@ namespace GalraTia.Pages
         [MemberNotNull(nameof(errorLabel))]
         private void InitializeComponent()
         {
-            var __internalref0 = new global::Microsoft.Maui.Controls.Label();
-            var __internalref1 = new global::Microsoft.Maui.Controls.Entry();
-            var __internalref2 = new global::Microsoft.Maui.Controls.Entry();
-            var __internalref3 = new global::Microsoft.Maui.Controls.Label();
-            var __internalref4 = new global::Microsoft.Maui.Controls.Button();
-            var __internalref5 = new global::Microsoft.Maui.Controls.VerticalStackLayout();
-            var __that = this;
-            global::Microsoft.Maui.Controls.Internals.INameScope __namescope = (global::Microsoft.Maui.Controls.Internals.NameScope.GetNameScope(this)) ?? new global::Microsoft.Maui.Controls.Internals.NameScope();
-            global::Microsoft.Maui.Controls.Internals.NameScope.SetNameScope(this, __namescope);
-            ((global::Microsoft.Maui.Controls.Element)__internalref5).transientNamescope = __namescope;
-            ((global::Microsoft.Maui.Controls.Element)__internalref0).transientNamescope = __namescope;
-            ((global::Microsoft.Maui.Controls.Element)__internalref1).transientNamescope = __namescope;
-            ((global::Microsoft.Maui.Controls.Internals.INameScope)__namescope).RegisterName("emailEntry", (object)__internalref1);
-            if (((global::Microsoft.Maui.Controls.Element)__internalref1).StyleId is null)
-                            ((global::Microsoft.Maui.Controls.Element)__internalref1).StyleId = "emailEntry";
-            ((global::Microsoft.Maui.Controls.Element)__internalref2).transientNamescope = __namescope;
-            ((global::Microsoft.Maui.Controls.Internals.INameScope)__namescope).RegisterName("passwordEntry", (object)__internalref2);
-            if (((global::Microsoft.Maui.Controls.Element)__internalref2).StyleId is null)
-                            ((global::Microsoft.Maui.Controls.Element)__internalref2).StyleId = "passwordEntry";
-            ((global::Microsoft.Maui.Controls.Element)__internalref3).transientNamescope = __namescope;
-            ((global::Microsoft.Maui.Controls.Internals.INameScope)__namescope).RegisterName("errorLabel", (object)__internalref3);
-            if (((global::Microsoft.Maui.Controls.Element)__internalref3).StyleId is null)
-                            ((global::Microsoft.Maui.Controls.Element)__internalref3).StyleId = "errorLabel";
-            ((global::Microsoft.Maui.Controls.Element)__internalref4).transientNamescope = __namescope;
-            __that.emailEntry = __internalref1;
-            __that.passwordEntry = __internalref2;
-            __that.errorLabel = __internalref3;
-            __that.SetValue(global::Microsoft.Maui.Controls.Page.TitleProperty, "Login");
-            __internalref5.SetValue(global::Microsoft.Maui.Controls.Layout.PaddingProperty, new global::Microsoft.Maui.Thickness(30));
-            __internalref5.SetValue(global::Microsoft.Maui.Controls.StackBase.SpacingProperty, 20.0);
-            __internalref0.SetValue(global::Microsoft.Maui.Controls.Label.TextProperty, "Login");
-            __internalref0.SetValue(global::Microsoft.Maui.Controls.Label.FontSizeProperty, 24.0);
-            __internalref0.SetValue(global::Microsoft.Maui.Controls.View.HorizontalOptionsProperty, global::Microsoft.Maui.Controls.LayoutOptions.Center);
-            __internalref5.Children.Add((global::Microsoft.Maui.IView)__internalref0);
-            __internalref1.SetValue(global::Microsoft.Maui.Controls.Entry.PlaceholderProperty, "Email");
-            __internalref5.Children.Add((global::Microsoft.Maui.IView)__internalref1);
-            __internalref2.SetValue(global::Microsoft.Maui.Controls.Entry.PlaceholderProperty, "Password");
-            __internalref2.SetValue(global::Microsoft.Maui.Controls.Entry.IsPasswordProperty, true);
-            __internalref5.Children.Add((global::Microsoft.Maui.IView)__internalref2);
-            __internalref3.SetValue(global::Microsoft.Maui.Controls.Label.TextColorProperty, global::Microsoft.Maui.Graphics.Colors.Red);
-            __internalref3.SetValue(global::Microsoft.Maui.Controls.VisualElement.IsVisibleProperty, new global::Microsoft.Maui.Controls.VisualElement.VisibilityConverter().ConvertFromInvariantString("False"));
-            __internalref5.Children.Add((global::Microsoft.Maui.IView)__internalref3);
-            __internalref4.SetValue(global::Microsoft.Maui.Controls.Button.TextProperty, "Login");
-            __internalref4.Clicked += __that.OnLoginClicked;
-            __internalref5.Children.Add((global::Microsoft.Maui.IView)__internalref4);
-            __that.SetValue(global::Microsoft.Maui.Controls.ContentPage.ContentProperty, __internalref5);
+            var titleLabel = new global::Microsoft.Maui.Controls.Label();
+            emailEntry = new global::Microsoft.Maui.Controls.Entry();
+            passwordEntry = new global::Microsoft.Maui.Controls.Entry();
+            errorLabel = new global::Microsoft.Maui.Controls.Label();
+            var loginButton = new global::Microsoft.Maui.Controls.Button();
+            var layout = new global::Microsoft.Maui.Controls.VerticalStackLayout();
+            global::Microsoft.Maui.Controls.Internals.INameScope nameScope = global::Microsoft.Maui.Controls.Internals.NameScope.GetNameScope(this) ?? new global::Microsoft.Maui.Controls.Internals.NameScope();
+            global::Microsoft.Maui.Controls.Internals.NameScope.SetNameScope(this, nameScope);
+            layout.transientNamescope = nameScope;
+            titleLabel.transientNamescope = nameScope;
+            emailEntry.transientNamescope = nameScope;
+            nameScope.RegisterName("emailEntry", emailEntry);
+            if (emailEntry.StyleId is null)
+                emailEntry.StyleId = "emailEntry";
+            passwordEntry.transientNamescope = nameScope;
+            nameScope.RegisterName("passwordEntry", passwordEntry);
+            if (passwordEntry.StyleId is null)
+                passwordEntry.StyleId = "passwordEntry";
+            errorLabel.transientNamescope = nameScope;
+            nameScope.RegisterName("errorLabel", errorLabel);
+            if (errorLabel.StyleId is null)
+                errorLabel.StyleId = "errorLabel";
+            loginButton.transientNamescope = nameScope;
+            this.SetValue(global::Microsoft.Maui.Controls.Page.TitleProperty, "Login");
+            layout.SetValue(global::Microsoft.Maui.Controls.Layout.PaddingProperty, new global::Microsoft.Maui.Thickness(30));
+            layout.SetValue(global::Microsoft.Maui.Controls.StackBase.SpacingProperty, 20.0);
+            titleLabel.SetValue(global::Microsoft.Maui.Controls.Label.TextProperty, "Login");
+            titleLabel.SetValue(global::Microsoft.Maui.Controls.Label.FontSizeProperty, 24.0);
+            titleLabel.SetValue(global::Microsoft.Maui.Controls.View.HorizontalOptionsProperty, global::Microsoft.Maui.Controls.LayoutOptions.Center);
+            layout.Children.Add(titleLabel);
+            emailEntry.SetValue(global::Microsoft.Maui.Controls.Entry.PlaceholderProperty, "Email");
+            layout.Children.Add(emailEntry);
+            passwordEntry.SetValue(global::Microsoft.Maui.Controls.Entry.PlaceholderProperty, "Password");
+            passwordEntry.SetValue(global::Microsoft.Maui.Controls.Entry.IsPasswordProperty, true);
+            layout.Children.Add(passwordEntry);
+            errorLabel.SetValue(global::Microsoft.Maui.Controls.Label.TextColorProperty, global::Microsoft.Maui.Graphics.Colors.Red);
+            errorLabel.SetValue(global::Microsoft.Maui.Controls.VisualElement.IsVisibleProperty, false);
+            layout.Children.Add(errorLabel);
+            loginButton.SetValue(global::Microsoft.Maui.Controls.Button.TextProperty, "Login");
+            loginButton.Clicked += OnLoginClicked;
+            layout.Children.Add(loginButton);
+            this.SetValue(global::Microsoft.Maui.Controls.ContentPage.ContentProperty, layout);
         }
     }
 }
