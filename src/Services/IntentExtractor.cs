@@ -22,14 +22,14 @@ public class IntentExtractor
 
     public async Task<UserIntentModel> ExtractIntentAsync(string userMessage)
     {
-        var prompt = JsonSerializer.Serialize(new
+        var request = JsonSerializer.Serialize(new
         {
             model = "phi",  // use a lightweight model for intent
             prompt = $"Extract intent, expert names, and year from: \"{userMessage}\"\r\n\r\nRespond in JSON like:\r\n\r\n{{ \"intent\": \"\", \"expertName\": \"\", \"year\": \"\" }}\r\n\r\nIntent types: GetPublications, GetProfile, GetClinicalTrials.",
             stream = false
         });
 
-        var content = new StringContent(prompt, Encoding.UTF8, "application/json");
+        var content = new StringContent(request, Encoding.UTF8, "application/json");
         var response = await _httpClient.PostAsync("/api/generate", content);
         var json = await response.Content.ReadAsStringAsync();
 

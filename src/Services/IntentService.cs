@@ -14,7 +14,7 @@ namespace GalraTia.Services
     public class IntentService
     {
         private readonly HttpClient _httpClient;
-        private readonly string _model = "llama3:latest"; // or your model name
+        private readonly string _model = "llama3:latest";
 
         public IntentService(HttpClient httpClient)
         {
@@ -60,8 +60,7 @@ User: ""{userInput}""";
                 var match = Regex.Match(json, @"\{[\s\S]*?\}");
                 if (match.Success)
                 {
-                    var extracted = JsonSerializer.Deserialize<UserIntentModel>(match.Value);
-                    return extracted;
+                    return JsonSerializer.Deserialize<UserIntentModel>(match.Value);
                 }
 
                 // No braces in the model text: return defaults rather than null.

@@ -17,14 +17,14 @@ namespace GalraTia.Services
         public async Task<UserIntentModel> GetIntentAsync(string userInput)
         {
             // The keys asked for are UserIntentModel's, as deserialization is case-sensitive.
-            var fakePrompt = new
+            var request = new
             {
                 model = "llama3:latest",
                 prompt = $"Extract intent, expert name, and year (if available) from: {userInput}. Format JSON as: {{ \"intent\": ..., \"expertName\": ..., \"year\": ... }}.",
                 stream = false
             };
 
-            var content = new StringContent(JsonSerializer.Serialize(fakePrompt), Encoding.UTF8, "application/json");
+            var content = new StringContent(JsonSerializer.Serialize(request), Encoding.UTF8, "application/json");
             var response = await _httpClient.PostAsync("http://localhost:11434/api/generate", content);
             response.EnsureSuccessStatusCode();
 
@@ -32,8 +32,7 @@ namespace GalraTia.Services
             var jsonDoc = JsonDocument.Parse(resultString);
             var jsonText = jsonDoc.RootElement.GetProperty("response").GetString();
 
-            var structuredResponse = JsonSerializer.Deserialize<UserIntentModel>(jsonText);
-            return structuredResponse;
+            return JsonSerializer.Deserialize<UserIntentModel>(jsonText);
         }
     }
 }

@@ -134,8 +134,7 @@ User: ""{userInput}""";
                 var match = Regex.Match(json, @"\{[\s\S]*?\}");
                 if (match.Success)
                 {
-                    var extracted = JsonSerializer.Deserialize<UserIntentModel>(match.Value);
-                    return extracted;
+                    return JsonSerializer.Deserialize<UserIntentModel>(match.Value);
                 }
 
                 // Model text without braces yields an empty model, never null.

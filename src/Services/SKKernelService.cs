@@ -33,7 +33,7 @@ namespace GalraTia.Services
             // and the active id out of step.
             lock (_sync)
             {
-                var builder = Kernel.CreateBuilder(); // ✅ create builder
+                var builder = Kernel.CreateBuilder();
 
                 // Distinct is case-sensitive, so "A" and "a" both pass and register two services
                 // under the same lowercase id.
@@ -47,7 +47,6 @@ namespace GalraTia.Services
                     );
                 }
 
-                // ✅ Now register plugins AFTER builder is created
                 builder.Plugins.AddFromType<WikipediaPlugin>("wiki");
                 builder.Plugins.AddFromType<PdfReaderPlugin>("pdf");
                 builder.Plugins.AddFromType<DatabasePlugin>("db");
@@ -109,25 +108,24 @@ namespace GalraTia.Services
 
             // Throws when no chat service is registered under the active id.
             var llm = kernel.GetRequiredService<IChatCompletionService>(activeServiceId);
-            var api = new OllamaPromptExecutionSettings
+            var settings = new OllamaPromptExecutionSettings
             {
                 Temperature = 0.7f,
                 TopP = 0.9f
             };
 
-            api.ExtensionData ??= new Dictionary<string, object>();
+            settings.ExtensionData ??= new Dictionary<string, object>();
             // Ollama option that caps the reply at 500 generated tokens.
-            api.ExtensionData["num_predict"] = 500; // ✅ go direct
+            settings.ExtensionData["num_predict"] = 500;
 
-            await foreach (var streamedResponse in llm.GetStreamingChatMessageContentsAsync(chat, api, cancellationToken: ct))
+            await foreach (var streamedResponse in llm.GetStreamingChatMessageContentsAsync(chat, settings, cancellationToken: ct))
             {
                 // Streaming may deliver chunks with no text; skipping them keeps consumers from
                 // receiving empty strings.
                 if (string.IsNullOrEmpty(streamedResponse.Content))
-                    continue; // Skip empty deltas
-                yield return streamedResponse.Content; // Just yield the token
-
-            }                                         // token-only chunk
+                    continue;
+                yield return streamedResponse.Content;
+            }
         }
         /// <summary>
         /// These helpers use the kernel without a null check, so calling them before Reconfigure
@@ -138,7 +136,6 @@ namespace GalraTia.Services
             // Argument names must match the plugin method parameter names for the kernel to bind
             // them.
             var args = new KernelArguments { ["query"] = query, ["maxChars"] = maxChars };
-            // invoke SK function by plugin+function name via string—SK supports this:
             var result = await _kernel.InvokeAsync("wiki", "SearchExtractAsync", args, ct);
             return result?.ToString() ?? string.Empty;
         }
