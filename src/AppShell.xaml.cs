@@ -1,15 +1,15 @@
 namespace GalraTia
 {
-    public partial class AppShell : global::Microsoft.Maui.Controls.Shell
+    public partial class AppShell : Shell
     {
         public AppShell()
         {
-            this.InitializeComponent();
+            InitializeComponent();
             // Registering MainPage and Chatbot again duplicates routes already declared in the
             // shell, which MAUI can reject at startup.
-            global::Microsoft.Maui.Controls.Routing.RegisterRoute("MainPage", typeof (global::GalraTia.Views.MainPage));
-            global::Microsoft.Maui.Controls.Routing.RegisterRoute("WebView", typeof (global::GalraTia.Views.WebViewPage));
-            global::Microsoft.Maui.Controls.Routing.RegisterRoute("Chatbot", typeof (global::GalraTia.Views.Chatbot));
+            Routing.RegisterRoute("MainPage", typeof(Views.MainPage));
+            Routing.RegisterRoute("WebView", typeof(Views.WebViewPage));
+            Routing.RegisterRoute("Chatbot", typeof(Views.Chatbot));
         }
     }
 }

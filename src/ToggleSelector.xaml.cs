@@ -1,6 +1,6 @@
 namespace GalraTia
 {
-    public partial class ToggleSelector : global::Microsoft.Maui.Controls.ContentView
+    public partial class ToggleSelector : ContentView
     {
         /// <summary>
         /// Defaults to true, so a new selector shows Local chosen; TwoWay pushes taps back to a
